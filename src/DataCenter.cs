@@ -1,0 +1,4 @@
+/// <summary>
+/// Callback raised when audio playback finishes.
+/// </summary>
+public delegate void AudioPlayEnd();
