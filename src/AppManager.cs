@@ -3,9 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
-using ScanVrLib;
-using ScanVrLib.Data;
 using LitJson;
 
 

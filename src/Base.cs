@@ -6,7 +6,6 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using com.ootii.Messages;
 
 public class Base : MonoBehaviour
 {

@@ -78,9 +78,9 @@ public class GameLogicManager : Manager
             //进入退出框架界面
 
             //StupUndoManager撤销队列中的消息都会触发关闭效果
-            if (EVBEREL.Singleton<StupUndoManager>.Instance.GetStupCount() > 0)
+            if (Singleton<StupUndoManager>.Instance.GetStupCount() > 0)
             {
-                EVBEREL.Singleton<StupUndoManager>.Instance.StupUndo();// 取消栈顶的操作
+                Singleton<StupUndoManager>.Instance.StupUndo();// 取消栈顶的操作
             }
             else
             {
@@ -317,7 +317,7 @@ public class GameLogicManager : Manager
         //清空所有的界面
         PanelMgr.ClearAllPanel();
         //清空撤销消息
-        EVBEREL.Singleton<StupUndoManager>.Instance.ClearStupStack();
+        Singleton<StupUndoManager>.Instance.ClearStupStack();
         //清空所有的管理器
         ResMgr.Clear(() =>
         {

@@ -126,7 +126,7 @@ public class PanoramaWithStreet : ShowPanoramaBase
                     pre = null;
                 }
                 this.arrowRoots = ManagerFacade.PoolMgr.GetObj(PanoramaConst.StreetDirArrowsRoot, false);
-                this.arrowPresenter = this.arrowRoots.GetComponentInChildren<StreetDirArrowPresenter>();                             
+                this.arrowPresenter = this.arrowRoots.GetComponentInChildren<StreetDirArrowPresenter>(true);                             
             }
               // Same id that ShowPanorama or StreetArrowOnClick just displayed.
               PanoraStreetData currinfo = (PanoraStreetData)this.StreetData.GetStreetDataWithId(this.StreetData.currId);         

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using UnityEngine.Networking;
 using LitJson;
 using UnityEngine;
 
@@ -231,7 +230,10 @@ public class ResourceUpdateManager : Manager
                 string fileUrl = GetDownAssetPath() + needDownloadFiles[i];
                 string localfile = (Util.DataPath + needDownloadFiles[i]).Trim();
 
-                NetMgr.DownLoadAsset(fileUrl, localfile);
+                NetMgr.DownLoadAsset(fileUrl, localfile, (result, path) =>
+                {
+                    if (result == NetWorkManager.REQUEST_SUCCESS) successDownLoadFiles.Add(path);
+                });
             }
         }
 

@@ -4,7 +4,6 @@
  * subscribers. OpenReLoadPanel lets callers show or hide the overlay.
  */
 using UnityEngine;
-using EVBEREL;
 using System;
 using UnityEngine.UI;
 using DG.Tweening;
@@ -33,7 +32,7 @@ public class ShowProductPanel :PanelBase {
    
     private void BackBtnOnClick()
     {
-        EVBEREL.Singleton<StupUndoManager>.Instance.StupUndo();
+        Singleton<StupUndoManager>.Instance.StupUndo();
     }
 
     private void ReLoadBtnOnClick()
