@@ -222,7 +222,10 @@ public class Player
         Renderer renderer = t.GetComponent<Renderer>();
         if (renderer != null && renderer.sharedMaterial.mainTexture != null) line.Append(" texture=").Append(Picture(renderer.sharedMaterial.mainTexture, renderer.sharedMaterial.mainTexture.name));
         Camera camera = t.GetComponent<Camera>();
-        if (camera != null) line.Append(" angles=").Append(t.eulerAngles).Append(" fov=").Append(camera.fieldOfView.ToString("0.##"));
+        if (camera != null || renderer != null) line.Append(" angles=").Append(t.eulerAngles);
+        if (camera != null) line.Append(" fov=").Append(camera.fieldOfView.ToString("0.##"));
+        if (t.localScale != Vector3.one) line.Append(" scale=").Append(t.localScale);
+        if (image != null && image.color != Color.white) line.Append(" color=").Append(image.color);
         output.WriteLine(line);
         for (int i = 0; i < t.childCount; i++) Dump(t.GetChild(i), depth + 1);
     }
@@ -245,9 +248,9 @@ public class Player
             string file = HttpClientProxy.FileOf(url);
             if (file != null && File.Exists(file))
             {
-                string cache = Path.Combine(DataDir, "native-cache");
+                string cache = Path.Combine(DataDir, "native-cache", Util.md5(url));
                 Directory.CreateDirectory(cache);
-                result = Path.Combine(cache, Util.md5(url) + Path.GetExtension(file));
+                result = Path.Combine(cache, Path.GetFileName(file));
                 File.Copy(file, result, true);
             }
             RequestPic_Date reply = new RequestPic_Date { key_url = url, result_url = result };
