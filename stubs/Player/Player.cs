@@ -33,7 +33,7 @@ public class Player
         {
             options[args[i].TrimStart('-')] = args[i + 1];
         }
-        Root = FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory);
+        Root = FindRoot(Directory.GetCurrentDirectory()) ?? FindRoot(AppContext.BaseDirectory) ?? FindRoot(SourceDir());
         DataDir = Option("data", null) ?? Directory.CreateTempSubdirectory("player-").FullName;
     }
 
@@ -41,6 +41,11 @@ public class Player
     {
         string value;
         return options.TryGetValue(name, out value) ? value : fallback;
+    }
+
+    static string SourceDir([System.Runtime.CompilerServices.CallerFilePath] string path = "")
+    {
+        return Path.GetDirectoryName(path);
     }
 
     static string FindRoot(string dir)
@@ -59,7 +64,7 @@ public class Player
     {
         string webRoot = Path.Combine(Root, "stubs", "server");
         EngineHost.Init(Path.Combine(Root, "src"), DataDir, webRoot);
-        EngineHost.OnException = e => Console.Error.WriteLine("exception: " + e);
+        EngineHost.OnException = e => output.WriteLine("exception: " + e);
         EngineHost.NativeCall = NativeCall;
         HttpClientProxy.Start(webRoot);
         EngineHost.AddScene("Main", () =>

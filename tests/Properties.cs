@@ -1,0 +1,4 @@
+using Xunit;
+
+// Boots share process-wide state (the console, HttpClient's proxy), so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
