@@ -192,25 +192,21 @@ public class Player
     }
 
     /// <summary>
-    /// Two fingers around the centre spread apart by d pixels (together when negative), a step a frame.
+    /// Two fingers about the centre spread apart by d pixels (together when negative), a step a frame.
     /// </summary>
     static void Pinch(float d)
     {
         Vector2 center = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
-        Vector2 half = new Vector2(100, 0);
-        Input.SetTouches(Finger(0, center - half, Vector2.zero, TouchPhase.Began), Finger(1, center + half, Vector2.zero, TouchPhase.Began));
-        EngineHost.Frame();
+        float from = 200 + Math.Max(0, -d);
         int steps = Math.Max(1, (int)(Math.Abs(d) / 20));
-        for (int i = 1; i <= steps; i++)
+        for (int i = 0; i <= steps + 1; i++)
         {
-            Vector2 spread = half + new Vector2(d * 0.5f * i / steps, 0);
-            Vector2 step = new Vector2(d * 0.5f / steps, 0);
-            Input.SetTouches(Finger(0, center - spread, -step, TouchPhase.Moved), Finger(1, center + spread, step, TouchPhase.Moved));
+            TouchPhase phase = i == 0 ? TouchPhase.Began : i > steps ? TouchPhase.Ended : TouchPhase.Moved;
+            Vector2 half = new Vector2((from + d * Math.Min(i, steps) / steps) * 0.5f, 0);
+            Vector2 step = i == 0 || i > steps ? Vector2.zero : new Vector2(d * 0.5f / steps, 0);
+            Input.SetTouches(Finger(0, center - half, -step, phase), Finger(1, center + half, step, phase));
             EngineHost.Frame();
         }
-        Vector2 end = half + new Vector2(d * 0.5f, 0);
-        Input.SetTouches(Finger(0, center - end, Vector2.zero, TouchPhase.Ended), Finger(1, center + end, Vector2.zero, TouchPhase.Ended));
-        EngineHost.Frame();
     }
 
     /// <summary>
@@ -230,7 +226,6 @@ public class Player
         if (camera != null || renderer != null) line.Append(" angles=").Append(t.eulerAngles);
         if (camera != null) line.Append(" fov=").Append(camera.fieldOfView.ToString("0.##"));
         if (t.localScale != Vector3.one) line.Append(" scale=").Append(t.localScale);
-        if (image != null && image.color != Color.white) line.Append(" color=").Append(image.color);
         output.WriteLine(line);
         for (int i = 0; i < t.childCount; i++) Dump(t.GetChild(i), depth + 1);
     }
