@@ -16,18 +16,20 @@ public static class HttpClientProxy
     public static void Start(string root)
     {
         webRoot = root;
-        if (listener != null) return;
-        listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
-        new Thread(() =>
+        if (listener == null)
         {
-            while (true)
+            listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            new Thread(() =>
             {
-                TcpClient client = listener.AcceptTcpClient();
-                ThreadPool.QueueUserWorkItem(_ => Serve(client));
-            }
-        }) { IsBackground = true }.Start();
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    ThreadPool.QueueUserWorkItem(_ => Serve(client));
+                }
+            }) { IsBackground = true }.Start();
+        }
+        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
     }
 
     /// <summary>
