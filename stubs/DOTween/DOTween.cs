@@ -163,21 +163,20 @@ namespace DG.Tweening
         /// </summary>
         public static int DOPlayForward(this Component target)
         {
-            int count = 0;
-            foreach (Tween tween in DOTween.TweensOf(target))
-            {
-                tween.PlayForward();
-                count++;
-            }
-            return count;
+            return PlayAll(target, TweenExtensions.PlayForward);
         }
 
         public static int DOPlayBackwards(this Component target)
         {
+            return PlayAll(target, TweenExtensions.PlayBackwards);
+        }
+
+        static int PlayAll(Component target, Action<Tween> play)
+        {
             int count = 0;
             foreach (Tween tween in DOTween.TweensOf(target))
             {
-                tween.PlayBackwards();
+                play(tween);
                 count++;
             }
             return count;
