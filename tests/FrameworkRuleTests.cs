@@ -138,7 +138,7 @@ public class FrameworkRuleTests
         Assert.Equal(0, done);
         Assert.NotEqual("new", Shared.Read(data + "diff.txt"));
         app.Run("tap ConfirmBtn");
-        Assert.True(Shared.Until(app, () => Shared.Read(data + "diff.txt") == "new"));
+        Assert.True(Shared.Until(app, () => done == 1 && Shared.Read(data + "diff.txt") == "new"));
         Assert.Equal(1, done);
         Assert.Null(app.Find("HintMobileNetPanel"));
         Assert.DoesNotContain("exception", app.Output);
