@@ -101,6 +101,18 @@ public class SceneRuleTests
     }
 
     [Fact]
+    public void HotspotsReturnWhenCardLeavesView()
+    {
+        Booted app = new Booted("--type", "Store");
+        app.Run("tap 61");
+        Assert.Null(app.Find("62"));
+        app.Run("drag 900 0\ndrag 900 0\ndrag -900 0\ndrag -900 0");
+        Assert.NotNull(app.Find("62"));
+        app.Run("tap 1_2\nwait 2");
+        Assert.Contains("PanoramaSphere texture=3_2 2048x1024", app.Run("dump"));
+    }
+
+    [Fact]
     public void NoTurnWhileOverUI()
     {
         Booted app = new Booted("--type", "Path");

@@ -195,7 +195,7 @@ namespace UnityEngine
                 }
                 else
                 {
-                    Deactivate(g, true);
+                    Deactivate(g);
                 }
             }
         }
@@ -220,13 +220,10 @@ namespace UnityEngine
             }
         }
 
-        // OnDisable on each enabled behaviour of the subtree that was active; their coroutines stop.
-        internal static void Deactivate(GameObject g, bool root)
+        // OnDisable on each behaviour of the subtree whose OnEnable ran (also one that a parent's OnDisable has just
+        // deactivated); their coroutines stop.
+        internal static void Deactivate(GameObject g)
         {
-            if (!root && !g.activeSelf)
-            {
-                return;
-            }
             foreach (Component c in g.components.ToArray())
             {
                 if (c is MonoBehaviour mb)
@@ -237,7 +234,7 @@ namespace UnityEngine
             }
             foreach (Transform child in g.transform.children.ToArray())
             {
-                Deactivate(child.gameObject, false);
+                Deactivate(child.gameObject);
             }
         }
 

@@ -44,7 +44,7 @@ namespace UnityEngine
             {
                 if (g.activeInHierarchy)
                 {
-                    GameObject.Deactivate(g, true);
+                    GameObject.Deactivate(g);
                 }
                 DestroyTree(g);
                 g.transform.DetachFromParent();
