@@ -126,6 +126,10 @@ public class Player
             case "tap":
                 Tap(line.Trim().Substring(4).Trim());
                 break;
+            case "send":
+                string[] parts = line.Trim().Split(' ', 3);
+                EngineHost.UnitySendMessage("AppManager", parts[1], parts.Length > 2 ? parts[2] : "");
+                break;
             case "drag":
                 Drag(Number(words[1]), Number(words[2]));
                 break;
