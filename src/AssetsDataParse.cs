@@ -22,7 +22,8 @@ public class AssetsDataParse
         // removal cannot both be indexed.
         Dictionary<string, AssetData> assetDateDic = new Dictionary<string, AssetData>();
         List<AssetData> assetDates = ParseData(assetDate, txtPath);
-        for (int i = 0; i < assetDates.Count; i++)
+        // A missing list gives an empty dictionary.
+        for (int i = 0; assetDates != null && i < assetDates.Count; i++)
         {
             assetDateDic.Add(assetDates[i].Name, assetDates[i]);
         }

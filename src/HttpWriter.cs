@@ -34,16 +34,17 @@ public class HttpWriter
     /// <returns></returns>
     public string GetServerUrl()
     {
+        string url = _serverUrl;
         if (_route != null && _route != string.Empty)
         {
-            _serverUrl += "?route=api/" + _route;
+            url += "?route=api/" + _route;
         }
         if (_token != null && _token != string.Empty)
         {
-            _serverUrl += "&api_token=" + _token;
+            url += (url.Contains("?") ? "&" : "?") + "api_token=" + _token;
         }
-        Debug.Log("Writer=" + (string.IsNullOrEmpty(_token) ? _serverUrl : _serverUrl.Replace(_token, "***")));
-        return _serverUrl;
+        Debug.Log("Writer=" + (string.IsNullOrEmpty(_token) ? url : url.Replace(_token, "***")));
+        return url;
     }
 
     /// <summary>

@@ -91,7 +91,10 @@ public class FrameworkJobTests
     {
         Shared.ServeTestData();
         string url = "http://api.test/index.php";
-        Assert.Equal(url + "?route=api/product/list&api_token=tok", new HttpWriter(url, "product/list", "tok").GetServerUrl());
+        HttpWriter again = new HttpWriter(url, "product/list", "tok");
+        again.GetServerUrl();
+        Assert.Equal(url + "?route=api/product/list&api_token=tok", again.GetServerUrl());
+        Assert.Equal(url + "?api_token=tok", new HttpWriter(url, "tok").GetServerUrl());
         HttpWriter get = new HttpWriter(url, "product/list", "tok") { _isGet = true };
         HttpWriter post = new HttpWriter(url, "product/add", "tok");
         post.AddField("id", "61");
@@ -181,6 +184,7 @@ public class FrameworkJobTests
         Assert.Equal(new[] { "panel", "g_17" }, byName.Keys);
         Assert.Equal("ResourcesBundle/", byName["panel"].Path);
         Assert.Null(AssetsDataParse.txtDateParseList(null, file + ".missing"));
+        Assert.Empty(AssetsDataParse.txtDateParse(null, file + ".missing"));
         Assert.Equal("panel", AssetsDataParse.RemoveFileSuffix("ResourcesBundle/panel.unity3d"));
     }
 
