@@ -152,6 +152,7 @@ public class GameLogicManager : Manager
         {
             func(www.text);
         }
+        www.Dispose();
   
     }
 

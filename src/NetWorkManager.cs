@@ -19,8 +19,8 @@ public class NetWorkManager : Manager
     public static NetWorkManager Ins{ get { return AppFacade.Instance.GetManager<NetWorkManager>(); } }
 
     /// <summary>
-    /// Shared by all downloads: holds finished local paths and REQUEST_ERROR markers, and each
-    /// waiting coroutine removes its own entry.
+    /// Shared by all downloads: holds finished local paths and REQUEST_ERROR markers followed by
+    /// the failed path, and each waiting coroutine removes its own entry.
     /// </summary>
     private List<string> m_successDownLoadFiles = new List<string>();
 
@@ -165,6 +165,10 @@ public class NetWorkManager : Manager
             System.IO.Directory.CreateDirectory(path);
         }
 
+        // An entry left by an earlier download of this path that timed out is not this one's.
+        m_successDownLoadFiles.Remove(localPath);
+        m_successDownLoadFiles.Remove(REQUEST_ERROR + localPath);
+
         DateTime start = DateTime.Now;
         object[] param = new object[] { Url, localPath };
         ThreadEvent ev = new ThreadEvent();
@@ -184,13 +188,12 @@ public class NetWorkManager : Manager
             yield return null;
             yield return null;
 
-            // The error marker is not tied to a path, so whichever waiting download sees it first
-            // reports the failure and removes it.
-            if (m_successDownLoadFiles.Contains(REQUEST_ERROR))
+            // The error marker carries the failed path, so only that download reports it.
+            if (m_successDownLoadFiles.Contains(REQUEST_ERROR + localPath))
             {
                 Debug.Log("下载资源失败====");
                 func(REQUEST_ERROR, null);
-                m_successDownLoadFiles.Remove(REQUEST_ERROR);
+                m_successDownLoadFiles.Remove(REQUEST_ERROR + localPath);
 
                 if (System.IO.File.Exists(localPath))
                 {
@@ -237,7 +240,7 @@ public class NetWorkManager : Manager
         {
             if (notiData.evResult != null)
             {
-                m_successDownLoadFiles.Add(REQUEST_ERROR);
+                m_successDownLoadFiles.Add(REQUEST_ERROR + notiData.evParam);
                 return;
             }
             Debug.Log("资源下载完成===" + notiData.evParam.ToString());
@@ -299,8 +302,8 @@ public class NetWorkManager : Manager
                 return;
             }
 
-            // Only a successful download goes on to load the file; on error or timeout picFunc is
-            // not called from here.
+            // A successful download goes on to load the file; an error or timeout goes to picFunc
+            // with a null texture.
             DownLoadAsset(
                 picUrl,
                 path,
@@ -309,6 +312,10 @@ public class NetWorkManager : Manager
                     if (result.Equals(REQUEST_SUCCESS, System.StringComparison.Ordinal))
                     {
                         StartCoroutine(ThreadLoadLocalTexture(localpath, picFunc));
+                    }
+                    else
+                    {
+                        picFunc(result, null);
                     }
                 });
         }
@@ -342,24 +349,27 @@ public class NetWorkManager : Manager
             Debug.Log("加载本地图片失败！"+ filePath);
             Debug.Log("加载本地图片失败====== Error is: " + www.error);
 
-            // On the first failure it waits 0.05 s, runs the load again inside this coroutine,
-            // then reports REQUEST_ERROR. A failure during that retry resets the counter to 0.
+            www.Dispose();
+            // On the first failure it waits 0.05 s and runs the load again inside this coroutine,
+            // which reports the result. A failure during that retry resets the counter to 0 and
+            // reports REQUEST_ERROR.
             if (loadLocalPicTimes == 0)
             {
                 loadLocalPicTimes++;
                 yield return new WaitForSeconds(0.05f);
                 yield return ThreadLoadLocalTexture(filePath, Func);
-                Func(REQUEST_ERROR, null);
                 yield break;
             }
             else
             {
                 loadLocalPicTimes = 0;
+                Func(REQUEST_ERROR, null);
             }
             yield break;
         }
         
         Func(NetWorkManager.REQUEST_SUCCESS, www.texture);
+        www.Dispose();
 
         // Resets the retry count and frees assets no longer referenced once the texture has been
         // handed over.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -133,6 +134,22 @@ public class FrameworkJobTests
             Assert.Equal(3, texture.width);
             Assert.True(File.Exists(dir + "t2pic.png"));
         }
+        string failed = null;
+        NetWorkManager.Ins.ThreadLoadPicture("http://files.test/gone.png", scene + "/t2gone", (r, t) => failed = r + (t == null));
+        Assert.True(Shared.FramesUntil(() => failed != null));
+        Assert.Equal(NetWorkManager.REQUEST_ERROR + "True", failed);
+
+        // Both answer at once while both wait: each download hears only its own result.
+        results.Clear();
+        NetWorkManager.Ins.DownLoadAsset("http://files.test/a.txt", dir + "t2/b.txt", (r, p) => results.Add("b " + r));
+        NetWorkManager.Ins.DownLoadAsset("http://files.test/none.txt", dir + "t2/none.txt", (r, p) => results.Add("none " + r));
+        EngineHost.Frame();
+        EngineHost.Frame();
+        System.Collections.ICollection answers = (System.Collections.ICollection)typeof(ThreadManager).GetField("m_DoneEvents", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Shared.Boot().GetManager<ThreadManager>());
+        Assert.True(Shared.FramesUntil(() => answers.Count == 2, () => { }));
+        Assert.True(Shared.FramesUntil(() => results.Count == 2));
+        Assert.Equal(new[] { "b request_success", "none request_error" }, results.OrderBy(r => r));
+        Assert.True(File.Exists(dir + "t2/b.txt"));
         NetWorkManager.Ins.ClearNetWorkManager();
         Assert.False(Directory.Exists(dir));
     }
