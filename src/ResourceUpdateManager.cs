@@ -106,7 +106,7 @@ public class ResourceUpdateManager : Manager
     /// <returns></returns>
     IEnumerator OnGetAssetListFile(Action func)
     {
-        string random = DateTime.Now.ToString("yyyymmddhhmmss");
+        string random = DateTime.Now.ToString("yyyyMMddHHmmss");
         url = GetDownAssetPath();
 
         //URl地址
@@ -223,6 +223,7 @@ public class ResourceUpdateManager : Manager
     {
         //从成功下载的文件中删除相应已存在的记录
         successDownLoadFiles.Clear();
+        int failedCount = 0;
         if (needDownloadFiles.Count > 0)
         {
             for (int i = 0; i < needDownloadFiles.Count; i++)
@@ -233,11 +234,22 @@ public class ResourceUpdateManager : Manager
                 NetMgr.DownLoadAsset(fileUrl, localfile, (result, path) =>
                 {
                     if (result == NetWorkManager.REQUEST_SUCCESS) successDownLoadFiles.Add(path);
+                    else failedCount++;
                 });
             }
         }
 
         yield return null;
+        // Done only once every download has answered; a failed one exits through OnUpdateFailed.
+        while (successDownLoadFiles.Count + failedCount < needDownloadFiles.Count)
+        {
+            yield return null;
+        }
+        if (failedCount > 0)
+        {
+            OnUpdateFailed(GetDownAssetPath());
+            yield break;
+        }
         Debug.Log("更新完成 ");
         needDownloadFiles.Clear();
         if (func != null) func();
@@ -332,6 +344,8 @@ public class ResourceUpdateManager : Manager
         if (pacakge.error != null)
         {
             Debug.Log("出错===" + pacakge.error);
+            OnUpdateFailed(path);
+            yield break;
         }
         Debug.Log("加载到的数据====" + pacakge.text);
         yield return null;

@@ -165,8 +165,8 @@ public class FrameworkJobTests
         File.WriteAllText(data + "diff.txt", "old");
         int done = 0;
         Shared.Manager(app, "ResourceUpdateManager").CheckUpdateAsset(Shared.ListInfo(app, "list.json", () => done++));
-        Assert.True(Shared.Until(app, () => done == 1 && Shared.Read(data + "diff.txt") == "new"));
-        Assert.Equal(1, done);
+        Assert.True(Shared.Until(app, () => done == 1));
+        Assert.Equal("new", Shared.Read(data + "diff.txt"));
         Assert.Equal("same", Shared.Read(data + "same.txt"));
         Assert.True(File.Exists(data + "list.json"));
         Assert.DoesNotContain("exception", app.Output);

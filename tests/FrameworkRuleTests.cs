@@ -144,6 +144,7 @@ public class FrameworkRuleTests
         Shared.ServeTestData(app);
         string data = app.Player.DataDir + "/t2/";
         Directory.CreateDirectory(data);
+        File.WriteAllText(data + "same.txt", "same");
         File.WriteAllText(data + "diff.txt", "old");
         app.Run("net mobile");
         int done = 0;
