@@ -285,7 +285,8 @@ public class PanelManager : Manager
             else
             {
                 Debug.Log("隐藏其他的面板==="+item.transform.name);
-                item.Hide();
+                // Frozen, not torn down, so Redisplay brings them back with their listeners.
+                item.Freeze();
             }
         }
         foreach (var item in _StackCurrentPanel)//当前界面栈内元素
@@ -296,7 +297,7 @@ public class PanelManager : Manager
             }
             else
             {
-                item.Hide();
+                item.Freeze();
             }
         }
     }
@@ -305,6 +306,13 @@ public class PanelManager : Manager
     private void PushUIPanel(string _uiType)
     {
         PanelBase panelBase = null;
+        // A name missing from the loaded cache, or the panel already on top, leaves the stack as
+        // it is.
+        if (!_DicAllLoadedPanel.TryGetValue(_uiType, out panelBase) || (_StackCurrentPanel.Count > 0 && _StackCurrentPanel.Peek() == panelBase))
+        {
+            Debug.Log("当前面板不存在或已在栈顶=="+_uiType);
+            return;
+        }
         // The previous top is frozen rather than hidden, so it stays under the new panel until
         // PopUIPanel redisplays it.
         if (_StackCurrentPanel.Count > 0)
@@ -313,15 +321,8 @@ public class PanelManager : Manager
             PanelBase topPanel = _StackCurrentPanel.Peek();
             topPanel.Freeze();
         }
-        if (_DicAllLoadedPanel.TryGetValue(_uiType, out panelBase))
-        {
-            Debug.Log("切换面板显示==="+panelBase.gameObject.name);
-            panelBase.Show();
-        }
-        else
-        {
-            Debug.Log("当前面板不存在=="+_uiType);
-        }
+        Debug.Log("切换面板显示==="+panelBase.gameObject.name);
+        panelBase.Show();
         //将当前界面入栈
         _StackCurrentPanel.Push(panelBase);
 
@@ -384,16 +385,16 @@ public class PanelManager : Manager
             return null;
         }
         GameObject panelObj = ResMgr.LoadPrefab(data.Path);
-        panelObj.name = data.Name;//设置面板的名称
-        panelObj.transform.SetParent(PanelRoot.transform);
-        // Zeroing both offsets makes the RectTransform's edges sit on its anchors; the scale is
-        // reset to one after reparenting.
-        panelObj.GetComponent<RectTransform>().offsetMax = Vector2.zero;
-        panelObj.GetComponent<RectTransform>().offsetMin = Vector2.zero;
-        panelObj.transform.localScale = Vector3.one;
         PanelBase panelBase = null;
         if (panelObj != null)
         {
+            panelObj.name = data.Name;//设置面板的名称
+            panelObj.transform.SetParent(PanelRoot.transform);
+            // Zeroing both offsets makes the RectTransform's edges sit on its anchors; the scale is
+            // reset to one after reparenting.
+            panelObj.GetComponent<RectTransform>().offsetMax = Vector2.zero;
+            panelObj.GetComponent<RectTransform>().offsetMin = Vector2.zero;
+            panelObj.transform.localScale = Vector3.one;
             panelBase = panelObj.GetComponent<PanelBase>();
             
             _CreatPanelToLayer(panelBase);

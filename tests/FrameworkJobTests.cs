@@ -242,6 +242,8 @@ public class FrameworkJobTests
         panels.HideOrRetuenPanel("HintMobileNetPanel");
         Assert.True(tip.gameObject.activeSelf);
         Assert.False(hint.gameObject.activeSelf);
+        app.Static("GameLogicManager", "Ins").ShowMessageTip("t2 tip");
+        Assert.Equal("t2 tip", SceneKit.Text(app, "InfoTipTxt"));
         Assert.DoesNotContain("exception", app.Output);
     }
 

@@ -175,6 +175,8 @@ public class FrameworkRuleTests
         }
         Func<string> shown = () => string.Concat(stack.ConvertAll(p => (bool)p.gameObject.activeSelf ? "1" : "0"));
         Assert.Equal("001", shown());
+        panels.OpenPanel("LoadWaitpanel");
+        Assert.Equal("001" + 3, shown() + (int)panels.GetPanelStackCount());
         List<string> steps = new List<string>();
         for (int i = 0; i < 4; i++)
         {
