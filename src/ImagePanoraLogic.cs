@@ -58,7 +58,10 @@ public class PanorBtnManager : Singleton<PanorBtnManager>
         // that follows it.
         Transform buttonTarget = SetProductWorldPoint(m_pointData.m_pointName, m_pointData.m_pointPos).transform;
         GameObject buttonPoint = SetProductScreenPoint(m_pointData.m_poolName, m_pointData.m_pointPath);
-        
+        if (buttonPoint == null)
+        {
+            return null;
+        }
         if (ScreenButtonRoot!=null)
         {
             buttonPoint.transform.SetParent(ScreenButtonRoot);
@@ -259,10 +262,11 @@ public class PanorBtnManager : Singleton<PanorBtnManager>
     /// <returns></returns>
     public Vector3 ParsePointPosition(string point_x, string point_y, string point_z)
     {
-        // float.Parse uses the current culture and throws on null or badly formatted text.
-        float a = float.Parse(point_x);
-        float b = float.Parse(point_y);
-        float c = float.Parse(point_z);
+        // The data writes a dot for the decimal point whatever the device's culture; null or badly
+        // formatted text throws.
+        float a = float.Parse(point_x, System.Globalization.CultureInfo.InvariantCulture);
+        float b = float.Parse(point_y, System.Globalization.CultureInfo.InvariantCulture);
+        float c = float.Parse(point_z, System.Globalization.CultureInfo.InvariantCulture);
 
 
         return new Vector3(a, b, c);

@@ -185,12 +185,13 @@ public class PanoramaManager : Manager
     /// </summary>
     public void ClearPanorama()
     {
-        // PanorCamera is set to null but not destroyed, so the next CreatPanora loads a new camera
-        // prefab.
+        // m_Panorama and PanorCamera are set to null, the camera not destroyed, so the next
+        // CreatPanora builds a new sphere and loads a new camera prefab.
         PanelMgr.HideOrRetuenPanel("PanoramaSwitchPanel");
         if (m_Panorama != null)
         {
             m_Panorama.Clear();
+            m_Panorama = null;
         }
         if (PanorCamera != null && PanorCamera.gameObject != null)
         {
@@ -395,10 +396,9 @@ public class PanoramaManager : Manager
     /// <param name="kv"></param>
     private void RequestStorePanoraCallBack(KeyValuesUpdate kv)
     {
-        Debug.Log("接受信息: " + kv.Values);
-        // kv is dereferenced in the log line above, so a null kv throws there before this check.
         if (kv == null) { return;}
-        string str = kv.Values.ToString();
+        Debug.Log("接受信息: " + kv.Values);
+        string str = kv.Values == null ? null : kv.Values.ToString();
         if (str == null || "false".Equals(str)) {
             AppManager.Ins.ShowToast("获取信息失败!",2);
             return;
@@ -430,7 +430,7 @@ public class PanoramaManager : Manager
     {
         object panordata = kv.Values;
         Debug.Log("商品详细信息: "+panordata);
-        string data = panordata.ToString();
+        string data = panordata == null ? null : panordata.ToString();
         if (data == null || "false".Equals(data))
         {
             AppManager.Ins.ShowToast("获取信息失败!",2);

@@ -196,8 +196,12 @@ public class PanoramaWithStore : ShowPanoramaBase
         }
         ProductPointCtrl pointCtrl= point.GetComponent<ProductPointCtrl>();
         ShowProductDetailInfoPanel(detailData, pointCtrl.GetPointDirectionInScreen());
-        // productShowInfoPanel is null when the direction is None, so this line throws for that
-        // direction.
+        // productShowInfoPanel is null when the direction is None and no panel was chosen before.
+        if (productShowInfoPanel == null)
+        {
+            panoraMgr.IsAutoRotate = true;
+            return;
+        }
         productShowInfoPanel.transform.SetParent(point.transform);
         productShowInfoPanel.GetComponent<ProductShowInfoPanelCtrl>().InitDetailInfoPanel(detailData,m_pointDir);
         Singleton<PanorBtnManager>.Instance.HideStorePoint(point);

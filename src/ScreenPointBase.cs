@@ -101,7 +101,7 @@ public class ScreenPointBase : PanelBase
         // the panel then keeps its previous position.
         if (RectTransformUtility.ScreenPointToWorldPointInRectangle(productPanel, screenPoint, panoramaCanvas.worldCamera, out worldPoint))
         {
-            productPanel.localPosition = worldPoint;
+            productPanel.position = worldPoint;
         }
     }
 }

@@ -77,7 +77,10 @@ public class SpacePointBase : Base
 
     private void OnDestroy()
     {
-        // This destroys the ScreenPointBase component, not its GameObject.
-        Destroy(m_CurrScreenPointBase);
+        // The paired screen hotspot goes with its anchor.
+        if (m_CurrScreenPointBase != null)
+        {
+            Destroy(m_CurrScreenPointBase.gameObject);
+        }
     }
 }

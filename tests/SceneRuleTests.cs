@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 public class SceneRuleTests
@@ -122,5 +124,44 @@ public class SceneRuleTests
         Assert.Equal(x, SceneKit.Angle(app, "AngleX"));
         SceneKit.Drag(app, 540, 960, 30, 0);
         Assert.Equal(x - 3, SceneKit.Angle(app, "AngleX"), 2);
+    }
+
+    [Fact]
+    public void HotspotsFollowTheirAnchorsAndGoWithThem()
+    {
+        Booted app = new Booted("--type", "Store");
+        dynamic manager = app.Static("PanoramaManager", "Instance");
+        manager.IsAutoRotate = false;
+        app.Find("DetailProductPointRoot").transform.localPosition = (dynamic)Activator.CreateInstance(app.Type("UnityEngine.Vector3"), 100f, 50f, 0f);
+        app.Run("wait 0.1");
+        dynamic anchor = app.Find("world_61");
+        dynamic screen = app.Static("UnityEngine.Camera", "main").WorldToScreenPoint(anchor.transform.position);
+        dynamic hotspot = app.Find("61").transform.position;
+        Assert.Equal((float)screen.x, (float)hotspot.x, 1);
+        Assert.Equal((float)screen.y, (float)hotspot.y, 1);
+
+        app.Call("UnityEngine.Object", "Destroy", anchor);
+        app.Run("wait 0.1");
+        Assert.Null(app.Find("DetailProductPointRoot").transform.Find("61"));
+
+        object store = manager.currPanorama;
+        store.GetType().GetField("currBtn", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(store, "62");
+        app.Find("62").transform.position = (dynamic)Activator.CreateInstance(app.Type("UnityEngine.Vector3"), 540f, 960f, 0f);
+        ((dynamic)store).ProductDetailInfoCallBack(File.ReadAllText(Path.Combine((string)app.Player.Root, "src", "StreamingAssets", "GoodsDetail.json")));
+        Assert.True((bool)manager.IsAutoRotate);
+        Assert.DoesNotContain("exception", app.Output);
+    }
+
+    [Fact]
+    public void PanoramaBuildsAgainAfterClear()
+    {
+        Booted app = new Booted("--type", "Path");
+        dynamic manager = app.Static("PanoramaManager", "Instance");
+        manager.ClearPanorama();
+        app.Run("wait 0.1");
+        manager.CreatPanora(true, false);
+        manager.ShowLocalPanorama(Path.Combine((string)app.Player.Root, "src", "StreamingAssets", "panoramatest.jpg"));
+        Assert.Contains("PanoramaSphere texture=panoramatest 2048x1024", app.Run("wait 2\ndump"));
+        Assert.DoesNotContain("exception", app.Output);
     }
 }
