@@ -144,6 +144,10 @@ public class CameraBase : GameCtrlBase
         {
             _webcamTexFront.Stop();
         }
+        if (_webcamTexBack != null && _webcamTexBack.isPlaying)
+        {
+            _webcamTexBack.Stop();
+        }
         int fps = 60;
         float height = 960;
         float width = 720;
@@ -174,6 +178,10 @@ public class CameraBase : GameCtrlBase
         if (_webcamTexBack != null && _webcamTexBack.isPlaying)
         {
             _webcamTexBack.Stop();
+        }
+        if (_webcamTexFront != null && _webcamTexFront.isPlaying)
+        {
+            _webcamTexFront.Stop();
         }
 
         int fps = 60;
