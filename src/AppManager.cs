@@ -350,12 +350,12 @@ public class AppManager : Base {
     {
         if (IsCanRuning)
         {
-            IsCanRuning = false;
             if (TargetSceneName == null)
             {
                 Debug.Log("Target Scene Null");
                 return;
             }
+            IsCanRuning = false;
             StopCoroutine("ILoadedScene");
             StartCoroutine("ILoadedScene", panoData);
         }
@@ -366,12 +366,12 @@ public class AppManager : Base {
     {
         if (IsCanRuning)
         {
-            IsCanRuning = false;
             if (TargetSceneName == null)
             {
                 Debug.Log("Target Scene Null");
                 return;
             }
+            IsCanRuning = false;
             StopCoroutine("ILoadedScene");
             StartCoroutine("ILoadedScene", info);
         }
