@@ -101,10 +101,10 @@ public class LetterSpacing : BaseMeshEffect
                 int indexTopLetRight = currVertId * 6 + 3;
                 int indexTopLeft0 = currVertId * 6 + 4;
                 int indexButtomRight1 = currVertId * 6 + 5;
-                //如果顶点序号大于最大的序号，即为文字的数量，超出Return
+                //如果顶点序号大于最大的序号，即为文字的数量，超出则停止，已改的顶点照样写回
                 if (indexTopLetRight > verts.Count - 1)
                 {
-                    return;
+                    break;
                 }
                 //每个文字顶点，UIVertex为结构体对象
                 UIVertex vertexTopLeft = verts[indexTopLeft];
