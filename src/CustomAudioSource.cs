@@ -30,9 +30,9 @@ public class CustomAudioSource : MonoBehaviour
         audioSource.pitch = pitch;
         audioSource.loop = loop;
         audioSource.Play();
-        // The wait is one clip length even when loop is true, so the callback fires once while the
-        // source keeps playing.
-        yield return new WaitForSeconds(clip.length);
+        // The wait is one play of the clip at this pitch even when loop is true, so the callback
+        // fires once while the source keeps playing.
+        yield return new WaitForSeconds(clip.length / Mathf.Abs(pitch));
         if (callback != null)
         {
             callback();
@@ -64,8 +64,8 @@ public class CustomAudioSource : MonoBehaviour
         // object to stop them.
         if (!loop)
         {
-            Destroy(go, clip.length);
-            yield return new WaitForSeconds(clip.length);
+            Destroy(go, clip.length / Mathf.Abs(pitch));
+            yield return new WaitForSeconds(clip.length / Mathf.Abs(pitch));
             if (callback != null)
             {
                 callback();

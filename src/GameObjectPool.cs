@@ -36,7 +36,9 @@ public class GameObjectPool
         {
             for (int i = 0; i < initCount; i++)
             {
-                AddObjectToPool(NewObjectInstance());
+                GameObject go = NewObjectInstance();
+                go.transform.SetParent(root);
+                AddObjectToPool(go);
             }
         }
     }

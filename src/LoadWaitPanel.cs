@@ -26,8 +26,8 @@ public class LoadWaitPanel : PanelBase
 
     private void AdjustScale()
     {
-        // Scales once per switch to landscape, e.g. 1920x1080 gives 0.5625; portrait only re-arms
-        // the flag and keeps the scale.
+        // Scales once per switch to landscape, e.g. 1920x1080 gives 0.5625; portrait re-arms the
+        // flag and restores full size.
         if (Screen.width > Screen.height)
         {
             if (isScale)
@@ -38,7 +38,10 @@ public class LoadWaitPanel : PanelBase
             }
         }
         else if (!isScale)
+        {
             isScale = true;
+            loadpanelImage.localScale = Vector3.one;
+        }
     }
 
 }

@@ -116,6 +116,7 @@ public class PanoramaSwitchPanelCtrl : PanelBase,IPointerEnterHandler,IPointerEx
         topPanelTweener.Kill(false);
         switchImageTweener.Kill(false);
         buttomPanelTweener.Kill(false);
+        allBtnRotateTweener.Kill(false);
 
         // The top bar moves down by the strip's height, not its own, so it keeps its gap to the
         // strip when both slide.
@@ -424,7 +425,7 @@ public class PanoramaSwitchPanelCtrl : PanelBase,IPointerEnterHandler,IPointerEx
     private void LoadPanoraCompleteCallBack(KeyValuesUpdate kv)
     {
         Debug.Log("完成回调====");
-        StartCoroutine(OnPanoramaPicLoadComplete());
+        StartCoroutine("OnPanoramaPicLoadComplete");
     }
 
     #region 全景切换时图片淡入淡出
@@ -443,6 +444,8 @@ public class PanoramaSwitchPanelCtrl : PanelBase,IPointerEnterHandler,IPointerEx
         oldImage.color = new Color(oldImage.color.r, oldImage.color.g, oldImage.color.b, 1.0f);
 
 
+        // A fade still running from the previous switch would uncover this one.
+        StopCoroutine("OnPanoramaPicLoadComplete");
          loadingImage.gameObject.SetActive(true);
         PanoramaManager.Instance.m_Panorama.ClearRenderTexture();
 

@@ -20,6 +20,7 @@ public class ProductIntroInfoItem : PanelBase
     private Animator ani;
     private Button imageBtn;
     private string  product_id;
+    private string  loadingImage;
 
     private void Awake()
     {
@@ -35,6 +36,7 @@ public class ProductIntroInfoItem : PanelBase
     {
         Singleton<PanorBtnManager>.Instance.ShowStorePoint();
         goodsImg.sprite = Resources.Load<Sprite>(GameMgr.GetAssetData("g_17").Path);
+        loadingImage = null;
         Util.ClearMemory();
     }
 
@@ -69,7 +71,12 @@ public class ProductIntroInfoItem : PanelBase
         {
             Debug.Log("ImagePath=="+ detail_data .image);
             string path = SceneManager.GetActiveScene().name + "/" + GameMgr.SubPictureName(detail_data.image);
-            GameMgr.ThreadLoadPicture(detail_data.image, path, LoadTextureCallBack);
+            // Only the picture of the product shown now may land, not one asked for earlier.
+            loadingImage = detail_data.image;
+            GameMgr.ThreadLoadPicture(detail_data.image, path, (result, pic) =>
+            {
+                if (loadingImage == detail_data.image) LoadTextureCallBack(result, pic);
+            });
         }
 
 

@@ -102,6 +102,7 @@ public class ProductObjectCtrl : GameCtrlBase
     public void SetCameraAngle()
     {
         AngleX = transform.localEulerAngles.y;
-        AngleY = transform.localEulerAngles.x;
+        // Rotate writes the pitch to the parent.
+        AngleY = transform.parent != null ? transform.parent.eulerAngles.x : transform.localEulerAngles.x;
     }
 }

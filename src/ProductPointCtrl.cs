@@ -74,5 +74,10 @@ public class ProductPointCtrl : ScreenPointBase
         pointTweer.Play();
     }
 
+    private void OnDestroy()
+    {
+        pointTweer.Kill();
+    }
+
 
 }

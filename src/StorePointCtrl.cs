@@ -60,5 +60,10 @@ public class StorePointCtrl : ScreenPointBase
         pointTweer.Play();
     }
 
+    private void OnDestroy()
+    {
+        pointTweer.Kill();
+    }
+
 
 }
