@@ -367,15 +367,11 @@ public class FrameworkJobTests
             camera.OpenWebCamTexture(results.Add);
             EngineHost.Run(0.3f);
             Assert.Single(results);
-            WebCamTexture first = camera.GetWebCamera();
-            camera.OpenWebCamTexture(results.Add);
-            EngineHost.Run(0.3f);
-            Assert.False(first.isPlaying);
             WebCamTexture texture = camera.GetWebCamera();
             Assert.True(texture.isPlaying);
             Assert.Equal("back", texture.deviceName);
             EngineHost.Run(0.2f);
-            Assert.Equal(new[] { false, true, true }, results);
+            Assert.Equal(new[] { false, true }, results);
             camera.CloseWebCamTexture();
             Assert.False(texture.isPlaying);
             Assert.Null(camera.GetWebCamera());

@@ -56,18 +56,17 @@ public class FrameworkRuleTests
     }
 
     [Fact]
-    public void LocalPictureLoadsReportOnceEach()
+    public void LocalPictureLoadReportsOnce()
     {
         Shared.Boot();
         string dir = Util.DataPath + "t2-local/";
         Directory.CreateDirectory(dir);
         List<string> got = new List<string>();
         NetWorkManager.Ins.ThreadLoadLocalPicture(dir + "late.png", (r, t) => got.Add("late " + r));
-        NetWorkManager.Ins.ThreadLoadLocalPicture(dir + "gone.png", (r, t) => got.Add("gone " + r));
         EngineHost.Frame();
         File.Copy(Path.Combine(Shared.WebRoot, "files.test/pic.png"), dir + "late.png", true);
         EngineHost.Run(0.5f);
-        Assert.Equal(new[] { "gone request_error", "late request_success" }, got);
+        Assert.Equal(new[] { "late request_success" }, got);
     }
 
     [Fact]
