@@ -64,8 +64,9 @@ public class CustomAudioSource : MonoBehaviour
         // object to stop them.
         if (!loop)
         {
-            Destroy(go, clip.length / Mathf.Abs(pitch));
-            yield return new WaitForSeconds(clip.length / Mathf.Abs(pitch));
+            float length = clip.length / Mathf.Abs(pitch);
+            Destroy(go, length);
+            yield return new WaitForSeconds(length);
             if (callback != null)
             {
                 callback();
