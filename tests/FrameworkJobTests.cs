@@ -69,7 +69,7 @@ public class MonoFound : SingletonMono<MonoFound>
 public class FrameworkJobTests
 {
     [Fact]
-    public void J13_PromotionTextures()
+    public void PromotionTextures()
     {
         int mark = Shared.Mark;
         List<string> got = new List<string>();
@@ -88,7 +88,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J14_HttpApiRequest()
+    public void HttpApiRequest()
     {
         Shared.ServeTestData();
         string url = "http://api.test/index.php";
@@ -110,7 +110,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J15_Downloads()
+    public void Downloads()
     {
         Shared.ServeTestData();
         string scene = SceneManager.GetActiveScene().name;
@@ -155,7 +155,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J16_ResourceUpdate()
+    public void ResourceUpdate()
     {
         Booted app = new Booted("--scene", "None");
         Shared.ServeTestData(app);
@@ -173,7 +173,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J17_Sound()
+    public void Sound()
     {
         SoundManager sound = Shared.Boot().GetManager<SoundManager>();
         bool done = false;
@@ -189,7 +189,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J18_BundleListParsing()
+    public void BundleListParsing()
     {
         Shared.Boot();
         string text = "ResourcesBundle/panel.unity3d|120|abc\r\nmodels\\g_17.ab|2048|def\r\n";
@@ -206,7 +206,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J19_Panels()
+    public void Panels()
     {
         Booted app = new Booted("--scene", "None");
         dynamic panels = Shared.Manager(app, "PanelManager");
@@ -248,7 +248,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J20_CommandsAndViews()
+    public void CommandsAndViews()
     {
         AppFacade facade = Shared.Boot();
         CountCommand.Runs.Clear();
@@ -268,7 +268,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J21_Messages()
+    public void Messages()
     {
         Shared.Boot();
         Messenger messenger = new GameObject("T2Messenger").AddComponent<Messenger>();
@@ -289,7 +289,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J22_ObjectPools()
+    public void ObjectPools()
     {
         Shared.Boot();
         ObjectPoolManager pools = ObjectPoolManager.Ins;
@@ -330,7 +330,7 @@ public class FrameworkJobTests
     [InlineData(1536, 2048, 1f, 100f)]
     [InlineData(720, 1600, 0f, 100f)]
     [InlineData(1920, 1080, 0.5f, 150f)]
-    public void J23_LayoutHelpers(int width, int height, float match, float cellWidth)
+    public void LayoutHelpers(int width, int height, float match, float cellWidth)
     {
         CanvasScaler scaler = Shared.Boot().GetManager<PanelManager>().PanelRootScaler;
         float before = scaler.matchWidthOrHeight;
@@ -353,7 +353,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J24_DeviceCamera()
+    public void DeviceCamera()
     {
         Shared.Boot();
         CameraBase camera = new GameObject("T2Camera").AddComponent<CameraBase>();
@@ -384,7 +384,7 @@ public class FrameworkJobTests
     }
 
     [Fact]
-    public void J25_Singletons()
+    public void Singletons()
     {
         Assert.Same(OnlyOne.Instance, OnlyOne.Instance);
         Assert.Throws<SingletonException>(() => new OnlyOne());

@@ -118,7 +118,7 @@ static class SceneKit
 public class SceneJobTests
 {
     [Fact]
-    public void J01_StartUp()
+    public void StartUp()
     {
         Booted app = new Booted("--scene", "None");
         Assert.DoesNotContain("exception", app.Output);
@@ -133,7 +133,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J02_SceneJump()
+    public void SceneJump()
     {
         Booted app = new Booted("--scene", "None");
         dynamic manager = app.Static("AppManager", "Ins");
@@ -151,7 +151,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J03_PathPanorama()
+    public void PathPanorama()
     {
         Booted app = new Booted("--type", "Path");
         string dump = app.Run("dump");
@@ -160,7 +160,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J04_GroupPanorama()
+    public void GroupPanorama()
     {
         Booted app = new Booted("--type", "Group");
         string info = SceneKit.Text(app, "PanorInfoTxt");
@@ -198,7 +198,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J05_StreetPanorama()
+    public void StreetPanorama()
     {
         Booted app = new Booted("--type", "Street");
         Assert.Contains("PanoramaSphere texture=street_0 2048x1024", app.Run("dump"));
@@ -221,7 +221,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J06_StorePanorama()
+    public void StorePanorama()
     {
         Booted app = new Booted("--type", "Store");
         Assert.Equal(new[] { "1_2", "61", "62" }, SceneKit.ActiveChildren(app, "DetailProductPointRoot"));
@@ -241,7 +241,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J07_ProductModel()
+    public void ProductModel()
     {
         Booted app = new Booted("--scene", "ProductView");
         dynamic model = app.Find("ProductRoot/61(Clone)");
@@ -270,7 +270,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J08_BackAndExit()
+    public void BackAndExit()
     {
         Booted app = new Booted("--type", "Street");
         app.Run("tap StroePoint_3\nwait 2");
@@ -289,7 +289,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J09_PanoramaCamera()
+    public void PanoramaCamera()
     {
         Booted app = new Booted("--type", "Store");
         app.Run("drag 0 1000");
@@ -318,7 +318,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J10_InfoTip()
+    public void InfoTip()
     {
         Booted app = new Booted("--scene", "None");
         app.Static("GameLogicManager", "Ins").ShowMessageTip("网络不好");
@@ -331,7 +331,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J11_ErrorBackToNative()
+    public void ErrorBackToNative()
     {
         Booted app = new Booted("--scene", "None");
         dynamic manager = app.Static("AppManager", "Ins");
@@ -359,7 +359,7 @@ public class SceneJobTests
     }
 
     [Fact]
-    public void J12_PicturesThroughNative()
+    public void PicturesThroughNative()
     {
         Booted app = new Booted("--scene", "None");
         dynamic game = app.Static("GameLogicManager", "Ins");
