@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 public class ExitSceneGameCtrl : Base {
-    static Action bp;
     void Start()
     {
         ExitSceneFunc();

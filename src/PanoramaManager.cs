@@ -56,13 +56,11 @@ public class PanoramaManager : Manager
     /// </summary>
     public object PanoraData { set; get; }
 
-    public PanorNode panorNode;
-
     /// <summary>
     /// PanorNode is reused: every parse overwrites the same instance, so a caller must not hold an
     /// earlier result and expect it to stay unchanged.
     /// </summary>
-    static System.Action ay;
+    public PanorNode panorNode;
 
     [HideInInspector]
     public Vector3 cameraAngle = Vector3.zero;
