@@ -29,7 +29,7 @@ public class CameraBase : GameCtrlBase
     WebCamTexture _webcamTexBack;  //后置摄像头纹理
     private bool isCanGyro = false;
     protected bool GyroTouchMove = false; //配合触摸事件是否可以陀螺仪操作
-    private bool getGryoWrong = true;
+    private bool getGyroWrong = true;
 
     public void OpenWebCamTexture(Action<bool> callback)
     {
@@ -246,14 +246,14 @@ public class CameraBase : GameCtrlBase
 
             // Until the first real reading arrives, the attitude is treated as unset. A pose that
             // equals exactly 90 degrees about X is skipped as an empty reading.
-            if (getGryoWrong)
+            if (getGyroWrong)
             {
                 if (recordGyroAngles.eulerAngles.Equals(Vector3.right * 90))
                 {
                     return;
                 }
             }
-            this.getGryoWrong = false;
+            this.getGyroWrong = false;
             // The offset is taken once, on the first valid reading, so the view stays where the
             // touch rotation left it instead of jumping. Clear cacu to take it again.
             if (!cacu)

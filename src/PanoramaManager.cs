@@ -27,7 +27,7 @@ public class PanoramaManager : Manager
     /// <summary>
     /// 是否开启陀螺仪(状态)
     /// </summary>
-    public bool UsedGoryOnPlay { set; get; }
+    public bool UsedGyroOnPlay { set; get; }
     /// <summary>
     /// 是否点击的面板上的按钮
     /// </summary>
@@ -70,7 +70,7 @@ public class PanoramaManager : Manager
         // The singleton is the most recently awakened manager. There is no guard against a second
         // instance.
         Instance = this;
-        UsedGoryOnPlay = false;
+        UsedGyroOnPlay = false;
         IsAutoRotate = true;
         IsShowStoreBtn = false;
         panorNode = new PanorNode();
@@ -110,7 +110,7 @@ public class PanoramaManager : Manager
     /// </summary>
     public void InitPanoraCamera()
     {
-        UsedGoryOnPlay = false;
+        UsedGyroOnPlay = false;
         IsAutoRotate = true;
         IsUsedCameraAmine = true;
         PanorCamera.transform.parent.localRotation = Quaternion.identity;
@@ -145,7 +145,7 @@ public class PanoramaManager : Manager
         IsUsedCameraAmine = CamAnime;
         // Gyro is only opened after the drop-in camera animation, in LoadPanoramaPictureCallBack,
         // which then resets this flag.
-        UsedGoryOnPlay = UsedGyro;
+        UsedGyroOnPlay = UsedGyro;
     }
 
     /// <summary>
@@ -374,9 +374,9 @@ public class PanoramaManager : Manager
         // appear while the camera is still moving.
         PanorCamera.PlayCameraGoDownAnime(() =>
         {
-            if (UsedGoryOnPlay)
+            if (UsedGyroOnPlay)
             {
-                UsedGoryOnPlay = false;
+                UsedGyroOnPlay = false;
                 Debug.Log("打开陀螺仪====");
                 PanorCamera.OpenGyroMode(() =>
                 {

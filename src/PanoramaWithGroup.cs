@@ -35,7 +35,7 @@ public class PanoramaWithGroup : ShowPanoramaBase,IPanoramaData
     {
         viewPanelCtrl.ShowGyroBtn(true,"开启");
         viewPanelCtrl.ShowInStoreBtn(false);
-        panoraMgr.UsedGoryOnPlay = false;
+        panoraMgr.UsedGyroOnPlay = false;
         panoraMgr.OpenThumbnailPanel();
     }
 

@@ -64,7 +64,7 @@ public class PanoramaWithStore : ShowPanoramaBase
     public override void Enter()
     {
         panoraMgr.InitPanoraCamera();
-        panoraMgr.UsedGoryOnPlay = false;
+        panoraMgr.UsedGyroOnPlay = false;
         viewPanelCtrl.ShowGyroBtn(true,"开启");
         // The vertical angle is limited to -89 and 88 degrees, just short of straight down and
         // straight up.

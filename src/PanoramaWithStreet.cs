@@ -213,7 +213,7 @@ public class PanoramaWithStreet : ShowPanoramaBase
        this.viewPanelCtrl.ShowGyroBtn(false, "开启");
        this.viewPanelCtrl.ShowInStoreBtn(false);                
        this.panoraMgr.PanorCamera.CloseGyroMode();
-       this.panoraMgr.UsedGoryOnPlay = false;
+       this.panoraMgr.UsedGyroOnPlay = false;
        this.panoraMgr.IsUsedCameraAmine = false;
        this.panoraMgr.IsAutoRotate = false;
 
