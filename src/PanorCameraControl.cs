@@ -82,7 +82,7 @@ public class PanorCameraControl : CameraBase
     /// </summary>
     public void PlayCameraGoDownAnime(Action callback)
     {
-        if (!PanoramaManager.Instance.IsUsedCameraAmine)
+        if (!PanoramaManager.Instance.IsUsedCameraAnime)
         {
             callback();
             return;

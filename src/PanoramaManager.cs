@@ -23,7 +23,7 @@ public class PanoramaManager : Manager
     /// <summary>
     /// 是否使用摄像机动画
     /// </summary>
-    public bool IsUsedCameraAmine { set; get; }
+    public bool IsUsedCameraAnime { set; get; }
     /// <summary>
     /// 是否开启陀螺仪(状态)
     /// </summary>
@@ -112,7 +112,7 @@ public class PanoramaManager : Manager
     {
         UsedGyroOnPlay = false;
         IsAutoRotate = true;
-        IsUsedCameraAmine = true;
+        IsUsedCameraAnime = true;
         PanorCamera.transform.parent.localRotation = Quaternion.identity;
     }
 
@@ -142,7 +142,7 @@ public class PanoramaManager : Manager
         PanelBase panel = PanelMgr.OpenPanel("PanoramaSwitchPanel");
         SwitchPanelCtrl = panel.GetComponent<PanoramaSwitchPanelCtrl>();
         SwitchPanelCtrl.Binding(PanorCamera);
-        IsUsedCameraAmine = CamAnime;
+        IsUsedCameraAnime = CamAnime;
         // Gyro is only opened after the drop-in camera animation, in LoadPanoramaPictureCallBack,
         // which then resets this flag.
         UsedGyroOnPlay = UsedGyro;

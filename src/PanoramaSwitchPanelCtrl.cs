@@ -40,7 +40,7 @@ public class PanoramaSwitchPanelCtrl : PanelBase,IPointerEnterHandler,IPointerEx
     /// True between OpenThumbSwitch and CloseThumbSwitch; only then does a finished load mark the
     /// current thumbnail as selected.
     /// </summary>
-    private bool isThnmbOpen = false;
+    private bool isThumbOpen = false;
     /// <summary>
     /// switchMove is true while the thumbnail strip is in its resting position, and buttomMove is
     /// true while the bottom bar is; the click handlers branch on both.
@@ -314,7 +314,7 @@ public class PanoramaSwitchPanelCtrl : PanelBase,IPointerEnterHandler,IPointerEx
         showAllButton.gameObject.SetActive(true);
         buttomBGImage.gameObject.SetActive(true);
 
-        isThnmbOpen = true;
+        isThumbOpen = true;
     }
 
     /// <summary>
@@ -326,7 +326,7 @@ public class PanoramaSwitchPanelCtrl : PanelBase,IPointerEnterHandler,IPointerEx
         switchPanoramaPanel.SetActive(false);
         showAllButton.gameObject .SetActive(false);
         buttomBGImage.gameObject.SetActive(false);
-        isThnmbOpen = false;
+        isThumbOpen = false;
     }
 
     /// <summary>
@@ -458,7 +458,7 @@ public class PanoramaSwitchPanelCtrl : PanelBase,IPointerEnterHandler,IPointerEx
     public IEnumerator OnPanoramaPicLoadComplete()
     {
         float alpha = this.oldImage.color.a;
-        if (isThnmbOpen)
+        if (isThumbOpen)
         {
             Debug.Log("Item 切换====="+ currItemName);
             SwitchSelectItem(currItemName);

@@ -50,12 +50,12 @@ public class PanoramaWithGroup : ShowPanoramaBase,IPanoramaData
             item.name = panorGroup.panoramaImageArry[i].imageName;
             item.picUrl = panorGroup.panoramaImageArry[i].imageUrlSmall;
             item.itemData = panorGroup.panoramaImageArry[i];
-            item.itemFunc = PanoraThnmbOnClick;
+            item.itemFunc = PanoraThumbOnClick;
             panoraMgr.SwitchPanelCtrl.AddPanoraThumb(item);
             // Fires on the last pass, after every thumbnail exists, and opens the first image. An
             // empty array adds nothing and opens nothing.
             if ((i + 1) == panorGroup.panoramaImageArry.Length) {
-                PanoraThnmbOnClick(panorGroup.panoramaImageArry[0]);
+                PanoraThumbOnClick(panorGroup.panoramaImageArry[0]);
             }
         }
     }
@@ -63,7 +63,7 @@ public class PanoramaWithGroup : ShowPanoramaBase,IPanoramaData
     /// 小图点击切换
     /// </summary>
     /// <param name="data"></param>
-    private void PanoraThnmbOnClick(object data) {
+    private void PanoraThumbOnClick(object data) {
         PanorImageData panorImageData = (PanorImageData)data;
         Debug.Log("item 点击回调====" + panorImageData.imageName);
         panoraMgr.SwitchPanelCtrl.SwitchPanorama(panorImageData.imageName,panorImageData.imageUrl);

@@ -14,7 +14,7 @@ public class PanoramaWithPath : ShowPanoramaBase
     public override void Enter()
     {
         Debug.Log("Enter");
-        panoraMgr.IsUsedCameraAmine = false;
+        panoraMgr.IsUsedCameraAnime = false;
         panoraMgr.IsAutoRotate = false;
         viewPanelCtrl.SetGyroBtnTxt("开启");
     }

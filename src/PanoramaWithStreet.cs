@@ -214,7 +214,7 @@ public class PanoramaWithStreet : ShowPanoramaBase
        this.viewPanelCtrl.ShowInStoreBtn(false);                
        this.panoraMgr.PanorCamera.CloseGyroMode();
        this.panoraMgr.UsedGyroOnPlay = false;
-       this.panoraMgr.IsUsedCameraAmine = false;
+       this.panoraMgr.IsUsedCameraAnime = false;
        this.panoraMgr.IsAutoRotate = false;
 
        // Vertical look range is -89 to 25 degrees, so the view never flips over the top pole.

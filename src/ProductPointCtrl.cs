@@ -10,7 +10,7 @@ public class ProductPointCtrl : ScreenPointBase
 {
     private Transform productPointImage;
     private Button productPointBtn;
-    private Tweener pointTweer;
+    private Tweener pointTweener;
 
     public override void OnAwake()
     {
@@ -70,13 +70,13 @@ public class ProductPointCtrl : ScreenPointBase
     {
         // Scales down to 0.8 over 0.8 s and back forever; SetAutoKill(false) keeps the tween alive
         // so the same instance can be played again.
-        pointTweer = productPointImage.DOScale(Vector3.one * 0.8f, 0.8f).SetAutoKill(false).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear);
-        pointTweer.Play();
+        pointTweener = productPointImage.DOScale(Vector3.one * 0.8f, 0.8f).SetAutoKill(false).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.Linear);
+        pointTweener.Play();
     }
 
     private void OnDestroy()
     {
-        pointTweer.Kill();
+        pointTweener.Kill();
     }
 
 

@@ -10,7 +10,7 @@ public class StorePointCtrl : ScreenPointBase
     private Button StorePointBtn;
     private Text StoreNameTxt;
     private Transform StorePointImg;
-    private Tweener pointTweer;
+    private Tweener pointTweener;
 
 
     /// <summary>
@@ -56,13 +56,13 @@ public class StorePointCtrl : ScreenPointBase
     /// </summary>
     private void PointScaleAnime()
     {
-        pointTweer = StorePointImg.DOScale(Vector3.one * 0.8f, 0.8f).SetAutoKill(false).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
-        pointTweer.Play();
+        pointTweener = StorePointImg.DOScale(Vector3.one * 0.8f, 0.8f).SetAutoKill(false).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+        pointTweener.Play();
     }
 
     private void OnDestroy()
     {
-        pointTweer.Kill();
+        pointTweener.Kill();
     }
 
 
