@@ -402,7 +402,7 @@ public class AppManager : Base {
 
     public void ErrorBackToNative()
     {
-        PanelMgr.HideOrRetuenPanel(GameCommonConst.LoadWaitpanel);
+        PanelMgr.HideOrReturnPanel(GameCommonConst.LoadWaitpanel);
         if (IsBackNative)
         {
             IsBackNative = false;
@@ -425,7 +425,7 @@ public class AppManager : Base {
     {
         yield return new WaitForSeconds(duration);
         yield return null;
-        PanelMgr.HideOrRetuenPanel(GameCommonConst.LoadWaitpanel);
+        PanelMgr.HideOrReturnPanel(GameCommonConst.LoadWaitpanel);
         SceneManager.LoadScene("ExitScenes");
     }
 }

@@ -293,7 +293,7 @@ public class GameLogicManager : Manager
         PanelMgr.OpenPanel("InfoTipPanel");
         MessageCenter.SendMessage(PanelMessageType.InfoTip.ToString(), new KeyValuesUpdate(null, noteTxt));
         yield return new WaitForSeconds(1.5f);
-        PanelMgr.HideOrRetuenPanel("InfoTipPanel");
+        PanelMgr.HideOrReturnPanel("InfoTipPanel");
     }
 
     /// <summary>

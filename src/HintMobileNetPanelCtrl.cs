@@ -18,6 +18,6 @@ public class HintMobileNetPanelCtrl : PanelBase
     private void ConfirmBtnOnClick()
     {
         UpdateMgr.IsCanUpdateAsset = true;
-        PanelMgr.HideOrRetuenPanel(GameCommonConst.HintMobileNetPanel);
+        PanelMgr.HideOrReturnPanel(GameCommonConst.HintMobileNetPanel);
     }
 }

@@ -3,7 +3,7 @@
  * them according to each panel's show type. Opening goes from GetPanel or OpenPanel through
  * LoadPanelFromAllDictionary, which returns the cached panel or loads it, to _ShowPanelByType.
  * That method sends Normal panels to the current-panel dictionary, CanToStack panels onto a back
- * stack, and HideOther panels to the dictionary after hiding everything else. HideOrRetuenPanel
+ * stack, and HideOther panels to the dictionary after hiding everything else. HideOrReturnPanel
  * takes the reverse route by the same type. Awake must run before any open call, because it
  * creates the collections and the root canvas that loaded panels are parented to.
  */
@@ -97,7 +97,7 @@ public class PanelManager : Manager
         }
         if (hidePanel != null)
         {
-            this.HideOrRetuenPanel(hidePanel);
+            this.HideOrReturnPanel(hidePanel);
         }
     }
     public PanelBase OpenPanel(string panelName)
@@ -119,7 +119,7 @@ public class PanelManager : Manager
     /// <summary>
     /// 隐藏UI显示上一个 或 后关闭的UI
     /// </summary>
-    public void HideOrRetuenPanel(string panelName)
+    public void HideOrReturnPanel(string panelName)
     {
         Debug.Log("隐藏面板==="+panelName);
         PanelBase currentPanel = null;

@@ -185,7 +185,7 @@ public class PanoramaManager : Manager
     {
         // m_Panorama and PanorCamera are set to null, the camera not destroyed, so the next
         // CreatPanora builds a new sphere and loads a new camera prefab.
-        PanelMgr.HideOrRetuenPanel("PanoramaSwitchPanel");
+        PanelMgr.HideOrReturnPanel("PanoramaSwitchPanel");
         if (m_Panorama != null)
         {
             m_Panorama.Clear();
@@ -270,7 +270,7 @@ public class PanoramaManager : Manager
     /// </summary>
     /// <param name="data"></param>
     /// <returns></returns>
-    public PanorNode PrasePanoramaData(string data)
+    public PanorNode ParsePanoramaData(string data)
     {
         // The first character is the type digit (1 path, 2 group, 3 street, 4 store) and the rest
         // is the payload. For example, "4{...}" gives type 4 with the JSON as data.
@@ -347,7 +347,7 @@ public class PanoramaManager : Manager
         if (request == "request_error" || request == "requet_over_time" || pic == null)
         {
             //请求图片失败
-            PanelMgr.HideOrRetuenPanel("LoadWaitpanel");
+            PanelMgr.HideOrReturnPanel("LoadWaitpanel");
             AppManager.Ins.ErrorBackToNative();
             EnterStateFail();
             // Called after EnterStateFail, so this is the restored previous state. If there was
@@ -358,7 +358,7 @@ public class PanoramaManager : Manager
         }
         m_Panorama.ChangePanorama(pic);
         pic = null;
-        PanelMgr.HideOrRetuenPanel("LoadWaitpanel");
+        PanelMgr.HideOrReturnPanel("LoadWaitpanel");
         // The transition only runs when the panorama kind changes. Switching images within the
         // same kind skips Exit and Enter.
         if (CurrType != currPanorama.DataType)
@@ -401,7 +401,7 @@ public class PanoramaManager : Manager
             AppManager.Ins.ShowToast("获取信息失败!",2);
             return;
         }
-        PanorNode data = PrasePanoramaData(str);
+        PanorNode data = ParsePanoramaData(str);
         if (data == null) {
             AppManager.Ins.ErrorBackToNative("Prase node error!", 1);
             return;

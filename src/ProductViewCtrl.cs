@@ -82,7 +82,7 @@ public class ProductViewCtrl : Base
     private void ProductPanelBackOnClick()
     {
         Debug.Log("点击返回");
-        PanelMgr.HideOrRetuenPanel(ProductViewConst.ShowProductPanel);
+        PanelMgr.HideOrReturnPanel(ProductViewConst.ShowProductPanel);
         productPanel.ReLoadBtnFunc -= ReLoadBtnCallBack;
      
         productPanel.OpenReLoadPanel(false);
@@ -103,7 +103,7 @@ public class ProductViewCtrl : Base
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
             //展示断网面板
-            PanelMgr.HideOrRetuenPanel("LoadWaitpanel");
+            PanelMgr.HideOrReturnPanel("LoadWaitpanel");
             productPanel.OpenReLoadPanel(true);
             return;
         }
@@ -146,7 +146,7 @@ public class ProductViewCtrl : Base
                 AppManager.Ins.ErrorBackToNative("资源下载超时!", 1);
                 return;
             }
-            PanelMgr.HideOrRetuenPanel("LoadWaitpanel");
+            PanelMgr.HideOrReturnPanel("LoadWaitpanel");
             Debug.Log("----------" + objs[0].name);
             // objs[0].name on the line above is read before this null check.
             if (objs[0] == null)
@@ -170,7 +170,7 @@ public class ProductViewCtrl : Base
             productObj.transform.localRotation = Quaternion.identity;
             productObj.transform.localScale = Vector3.one;
 
-            PanelMgr.HideOrRetuenPanel("LoadWaitpanel");
+            PanelMgr.HideOrReturnPanel("LoadWaitpanel");
 
             ProductObjectCtrl objCtrl = productObj.GetComponent<ProductObjectCtrl>();
             if (objCtrl == null)

@@ -370,7 +370,7 @@ public class ScanMainAppManager : Base
     // unity to native(exit to native platform)
     public void PanoraErrorBackToNative()
     {
-        PanelMgr.HideOrRetuenPanel("LoadWaitpanel");
+        PanelMgr.HideOrReturnPanel("LoadWaitpanel");
         // Only leaves once per entry: the flag is cleared before loading "ExitScenes", so repeated
         // error reports do not start the load again.
         if (IsBackNative)

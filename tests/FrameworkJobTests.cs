@@ -214,7 +214,7 @@ public class FrameworkJobTests
 
         dynamic tip = panels.OpenPanel("InfoTipPanel");
         Assert.True(tip.gameObject.activeSelf);
-        panels.HideOrRetuenPanel("InfoTipPanel");
+        panels.HideOrReturnPanel("InfoTipPanel");
         Assert.False(tip.gameObject.activeSelf);
 
         Shared.SetPanelType(app, tip, "CanToStack");
@@ -225,11 +225,11 @@ public class FrameworkJobTests
         Assert.False(tip.gameObject.activeSelf);
         Assert.True(wait.gameObject.activeSelf);
         Assert.True(mask.activeSelf);
-        panels.HideOrRetuenPanel("LoadWaitpanel");
+        panels.HideOrReturnPanel("LoadWaitpanel");
         Assert.True(tip.gameObject.activeSelf);
         Assert.False(wait.gameObject.activeSelf);
         Assert.False(mask.activeSelf);
-        panels.HideOrRetuenPanel("InfoTipPanel");
+        panels.HideOrReturnPanel("InfoTipPanel");
         Assert.False(tip.gameObject.activeSelf);
 
         Shared.SetPanelType(app, tip, "Normal");
@@ -239,7 +239,7 @@ public class FrameworkJobTests
         panels.OpenPanel("HintMobileNetPanel");
         Assert.False(tip.gameObject.activeSelf);
         Assert.True(hint.gameObject.activeSelf);
-        panels.HideOrRetuenPanel("HintMobileNetPanel");
+        panels.HideOrReturnPanel("HintMobileNetPanel");
         Assert.True(tip.gameObject.activeSelf);
         Assert.False(hint.gameObject.activeSelf);
         app.Static("GameLogicManager", "Ins").ShowMessageTip("t2 tip");
