@@ -413,8 +413,8 @@ public class StreetPanorama : IPanoramaData {
            this.currId = int.Parse(currIddata);
 
            //解析全景数据
-           string strramaa = data.Substring(data.IndexOf('_') + 1);         
-           StreetData sd = JsonUtility.FromJson<StreetData>(strramaa);
+           string streetJson = data.Substring(data.IndexOf('_') + 1);         
+           StreetData sd = JsonUtility.FromJson<StreetData>(streetJson);
            for (int k = 0; k < sd.data.Length; k++)
            {
                PanoraStreetData streetdata = sd.data[k];

@@ -338,20 +338,20 @@ public class ResourceUpdateManager : Manager
 
     IEnumerator LoadingLocalData(string path, Action func)
     {
-        WWW pacakge = new WWW(path);
-        yield return pacakge;
+        WWW package = new WWW(path);
+        yield return package;
 
-        if (pacakge.error != null)
+        if (package.error != null)
         {
-            Debug.Log("出错===" + pacakge.error);
+            Debug.Log("出错===" + package.error);
             OnUpdateFailed(path);
             yield break;
         }
-        Debug.Log("加载到的数据====" + pacakge.text);
+        Debug.Log("加载到的数据====" + package.text);
         yield return null;
 
         //解析数据到字典中
-        allAssetData = ParseLocalData(pacakge.text);
+        allAssetData = ParseLocalData(package.text);
 
         if (func != null)
         {
