@@ -246,19 +246,19 @@ public class PanoramaManager : Manager
     public ShowPanoramaBase GetPanoramaType(int type)
     {
         ShowPanoramaBase panorBase = null;
-        if (type == 1)
+        if (type == (int)PanorDataType.Path)
         {
             panorBase = new PanoramaWithPath();
         }
-        else if (type == 2)
+        else if (type == (int)PanorDataType.Group)
         {
             panorBase = new PanoramaWithGroup();
         }
-        else if (type == 3)
+        else if (type == (int)PanorDataType.Street)
         {
             panorBase = new PanoramaWithStreet();
         }
-        else if (type == 4)
+        else if (type == (int)PanorDataType.Store)
         {
             panorBase = new PanoramaWithStore();
         }

@@ -138,12 +138,11 @@ public class PanoramaWithStreet : ShowPanoramaBase
               arrowPresenter.RotateStreetArrow();
 
               ////是否显示箭头
-              this.ShowDirArrow(arrowPresenter,0, currinfo.east_pano_street_id);
-              // Direction index order is east 0, west 1, south 2, north 3 and must match the
-              // presenter's arrow buttons.
-              this.ShowDirArrow(arrowPresenter,1, currinfo.west_pano_street_id);
-              this.ShowDirArrow(arrowPresenter,2, currinfo.south_pano_street_id);
-              this.ShowDirArrow(arrowPresenter,3, currinfo.north_pano_street_id);
+              this.ShowDirArrow(arrowPresenter,(int)DirArrowType.East, currinfo.east_pano_street_id);
+              // Each direction picks the presenter's arrow button of that ArrowType.
+              this.ShowDirArrow(arrowPresenter,(int)DirArrowType.Western, currinfo.west_pano_street_id);
+              this.ShowDirArrow(arrowPresenter,(int)DirArrowType.South, currinfo.south_pano_street_id);
+              this.ShowDirArrow(arrowPresenter,(int)DirArrowType.North, currinfo.north_pano_street_id);
               //   显示店铺按钮
               this.ShowStorePanoraPoint(currinfo);
           }              
@@ -333,8 +332,8 @@ public class PanoramaWithStreet : ShowPanoramaBase
        this.panoraMgr.ClearSwitchItems();
        this.panoraMgr.HideThumbSwitch();
        PanorNode node= this.panoraMgr.panorNode;
-       // Node type 3 is the value used here to re-enter with the saved street data.
-       node.type = 3;
+       // Re-enters as a street panorama with the saved street data.
+       node.type = (int)PanorDataType.Street;
        node.data = this.panoraMgr.PanoraData;
        // Cleared after copying into the node so the saved street data is used for only one return.
        this.panoraMgr.PanoraData = null;
