@@ -15,11 +15,9 @@ public class AdaptionUI : MonoBehaviour {
     {
             float DesignWidth = 720;
             float DesignHeight = 1280;
-            float scrwidth = 0;
-            float scrheigh = 0;
             float Matchpar = 0;//高度按高度匹配
-            scrwidth = Screen.width;
-            scrheigh = Screen.height;
+            float scrwidth = Screen.width;
+            float scrheigh = Screen.height;
 
             //如果是竖屏
             if (scrheigh > scrwidth)
@@ -31,7 +29,7 @@ public class AdaptionUI : MonoBehaviour {
                 // 0.75, above 0.5, and height is matched.
                 if (scrscaler > DesignScaler)
                 {
-                    Matchpar = DesignScaler * 1 / (scrscaler);
+                    Matchpar = DesignScaler / scrscaler;
                 }
                 CanvasScaler cans = GetComponent<CanvasScaler>();
                 if (Matchpar == 0)

@@ -149,12 +149,12 @@ public class CameraBase : GameCtrlBase
             _webcamTexBack.Stop();
         }
         int fps = 60;
-        float height = 960;
-        float width = 720;
+        int height = 960;
+        int width = 720;
 
         // Width and height arguments are passed here as 960 by 720, while the front camera below
         // gets 720 by 960.
-        _webcamTexBack = new WebCamTexture(WebCamTexture.devices[current].name, (int)height, (int)width, fps);
+        _webcamTexBack = new WebCamTexture(WebCamTexture.devices[current].name, height, width, fps);
         Debug.Log(string.Format("========= wct width is: {0}, wct height is: {1}", _webcamTexBack.width, _webcamTexBack.height));
         Debug.Log(string.Format("------screen width is: {0}, screen height is: {1}", Screen.width, Screen.height));
         _webcamTexBack.wrapMode = TextureWrapMode.Repeat;
@@ -185,9 +185,9 @@ public class CameraBase : GameCtrlBase
         }
 
         int fps = 60;
-        float height = 960;
-        float width = 720;
-        _webcamTexFront = new WebCamTexture(WebCamTexture.devices[current].name, (int)width, (int)height, fps);
+        int height = 960;
+        int width = 720;
+        _webcamTexFront = new WebCamTexture(WebCamTexture.devices[current].name, width, height, fps);
         _webcamTexFront.Play();
         yield return new WaitForSeconds(0.4f);  //开启摄像头  0.4s时间开启，可能会用时更久
         callback(true);

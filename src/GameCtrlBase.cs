@@ -34,7 +34,7 @@ public class GameCtrlBase : Base {
         // Makes drag speed the same across resolutions. On a 720-pixel-wide screen screenRate is
         // 1.5, so a 10 px drag counts as 15.
         float baseScreenX = 1080;
-        float currScreenX = Screen.width * 1.0f;
+        float currScreenX = Screen.width;
         if (currScreenX != 0)
         {
             screenRate = baseScreenX / currScreenX;

@@ -71,7 +71,7 @@ public class GameObjectPool
     /// <returns></returns>
     public GameObject NewObjectInstance()
     {
-        return GameObject.Instantiate(poolObjectPrefab) as GameObject;
+        return GameObject.Instantiate(poolObjectPrefab);
     }
 
     /// <summary>

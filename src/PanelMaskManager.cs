@@ -48,8 +48,7 @@ public class PanelMaskManager : PanelBase
         panelMask.SetActive(true);
 
         maskCanvas.overrideSorting = true;
-        int number = Convert.ToInt32(PanelCreatType.Mask);
-        maskCanvas.sortingOrder = number;
+        maskCanvas.sortingOrder = Convert.ToInt32(PanelCreatType.Mask);
     }
 
     /// <summary>

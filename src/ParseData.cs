@@ -16,8 +16,7 @@ public class ParseData
     {
         try
         {
-            T Data = JsonUtility.FromJson<T>(json);
-            return Data;
+            return JsonUtility.FromJson<T>(json);
         }
         catch (System.Exception e)
         {

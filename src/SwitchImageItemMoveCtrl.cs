@@ -85,7 +85,7 @@ public class SwitchImageItemMoveCtrl : PanelBase
         isAutoMovingContent = true;
    
         RectTransform rectTrans = ViewContent.GetComponent<RectTransform>();
-        float WidthRate = (Screen.width * 1f) / originWidth;
+        float WidthRate = Screen.width / originWidth;
         Debug.Log("Parent Width==========" + rectTrans.sizeDelta.x);
         bool rightAlignment = false;
 
