@@ -158,11 +158,7 @@ public class FrameworkJobTests
     public void ResourceUpdate()
     {
         Booted app = new Booted("--scene", "None");
-        Shared.ServeTestData(app);
-        string data = app.Player.DataDir + "/t2/";
-        Directory.CreateDirectory(data);
-        File.WriteAllText(data + "same.txt", "same");
-        File.WriteAllText(data + "diff.txt", "old");
+        string data = Shared.OutdatedUpdateFolder(app);
         int done = 0;
         Shared.Manager(app, "ResourceUpdateManager").CheckUpdateAsset(Shared.ListInfo(app, "list.json", () => done++));
         Assert.True(Shared.Until(app, () => done == 1));

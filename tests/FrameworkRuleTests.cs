@@ -140,11 +140,7 @@ public class FrameworkRuleTests
     public void ResourceUpdateOnMobileNetworkWaitsForConfirm()
     {
         Booted app = new Booted("--scene", "None");
-        Shared.ServeTestData(app);
-        string data = app.Player.DataDir + "/t2/";
-        Directory.CreateDirectory(data);
-        File.WriteAllText(data + "same.txt", "same");
-        File.WriteAllText(data + "diff.txt", "old");
+        string data = Shared.OutdatedUpdateFolder(app);
         app.Run("net mobile");
         int done = 0;
         Shared.Manager(app, "ResourceUpdateManager").CheckUpdateAsset(Shared.ListInfo(app, "list.json", () => done++));

@@ -90,6 +90,20 @@ public static class Shared
         return info;
     }
 
+    /// <summary>
+    /// Serves the test data and leaves the update's local folder with one file that matches the
+    /// list and one that differs; returns that folder.
+    /// </summary>
+    public static string OutdatedUpdateFolder(Booted app)
+    {
+        ServeTestData(app);
+        string data = app.Player.DataDir + "/t2/";
+        Directory.CreateDirectory(data);
+        File.WriteAllText(data + "same.txt", "same");
+        File.WriteAllText(data + "diff.txt", "old");
+        return data;
+    }
+
     public static bool Until(Booted app, Func<bool> condition)
     {
         return FramesUntil(condition, () => app.Call("UnityEngine.EngineHost", "Frame"));
